@@ -213,8 +213,10 @@ namespace CvsActivation
         private static string GetSerial()
         {
             string serial = string.Empty;
-            // This is the drive letter of the system folder, e.g. "C" from C:\Windows\system32.
-            string hd = Environment.SystemDirectory.Substring(0, 1);
+            // This is the drive letter of the system folder, e.g. "C" from C:\Windows\system32, or
+            // "C", the system drive, where the system folder is empty (as under Mono).
+            string hd = Environment.SystemDirectory == ""
+                ? "C" : Environment.SystemDirectory.Substring(0, 1);
 
             ManagementObjectSearcher objSearcher
                 = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
