@@ -37,18 +37,18 @@ namespace CvsActivation
             // Program runs GetCodes and Control before opening this form, and both set them.
             InitializeComponent();
 
-            string[] s1 = Split(Program.Request);
-            string[] s2 = Split(Program.Serial);
+            string[] request = Split(Program.Request);
+            string[] serial = Split(Program.Serial);
 
-            txtReq1.Text = s1[0];
-            txtReq2.Text = s1[1];
-            txtReq3.Text = s1[2];
-            txtReq4.Text = s1[3];
+            txtReq1.Text = request[0];
+            txtReq2.Text = request[1];
+            txtReq3.Text = request[2];
+            txtReq4.Text = request[3];
 
-            txtSerial1.Text = s2[0];
-            txtSerial2.Text = s2[1];
-            txtSerial3.Text = s2[2];
-            txtSerial4.Text = s2[3];
+            txtSerial1.Text = serial[0];
+            txtSerial2.Text = serial[1];
+            txtSerial3.Text = serial[2];
+            txtSerial4.Text = serial[3];
         }
 
         /// <summary>
